@@ -5,7 +5,6 @@ using System.Web;
 using ElriBex.Proself.Connection.Exceptions;
 using ElriBex.Common.Resource;
 
-using Ng=ElriBex.Common.RennoVio1;
 
 namespace ElriBex.Proself.Connection.Thread
 {
