@@ -387,7 +387,7 @@ namespace SyncToolBackup
 				option = args[1];
 			}
 
-			SyncToolBackup cm = new SyncToolBackup(xmlPath, option, showMessageOnExit);
+			SyncToolBackup cm = new SyncToolBackup(option, xmlPath, showMessageOnExit);
 			return cm.main();
 		}
 	}

@@ -7,7 +7,6 @@ using System.IO;
 using ElriBex.Common.Resource;
 using ElriBex.Common.Encryption;
 using ElriBex.Proself.Connection;
-using ElriBex.Proself.Connection.Event;
 using ElriBex.Proself.Connection.Exceptions;
 using ElriBex.Proself.Connection.Log;
 using System.Windows.Forms;
@@ -653,7 +652,7 @@ namespace ElriBex.Proself.SyncTool.Settings
 				Stream stream = null;
 				try
 				{
-					serverpath = WebDAVConnection.RemoveLastSlash(serverpath);
+					serverpath = WebDAVConnection.RemoveLastSlash(ServerPath);
 
 					XmlDocument root = new XmlDocument();
 					XmlNode multistatus = null;

@@ -149,7 +149,7 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 				// file C:\a\b\c.txt this gives \b\c.txt, then /b/c.txt, the same form the server
 				// side uses as a key.
 				filename = filename.Substring(basepath.Length);
-				if(filename.IndexOf("\\")==-1){
+				if(filename.IndexOf(Path.DirectorySeparatorChar)==-1){
 					filename = @"/"+filename;
 				}else{
 					filename = filename.Replace("\\", "/");	// WebDAVサポートのため
@@ -213,7 +213,7 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 				//ディレクトリ名をfilenameに格納する
 				string filename = dir;
 				filename = filename.Substring(basepath.Length);
-				if(filename.IndexOf("\\")==-1){
+				if(filename.IndexOf(Path.DirectorySeparatorChar)==-1){
 					filename = @"/"+filename;
 				}else{
 					filename = filename.Replace("\\", "/");	// WebDAVサポートのため

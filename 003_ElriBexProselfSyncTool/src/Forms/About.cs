@@ -1,0 +1,12 @@
+namespace ElriBex.Proself.SyncTool.Forms
+{
+	/// <summary>
+	/// SyncTool のバージョン情報
+	/// </summary>
+	public class About : ElriBex.Common.Form.AboutForm
+	{
+		public About() : base(typeof(About).Assembly)
+		{
+		}
+	}
+}
