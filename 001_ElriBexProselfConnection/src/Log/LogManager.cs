@@ -133,7 +133,7 @@ namespace ElriBex.Proself.Connection.Log
 				this.OutputLog(ResourceMessage.GetMessage(typeof(LogManager),1));
 				return "";
 			}
-			// Returns the text without writing it out; the caller decides whether to output it.
+			// Written out only when response logging is on; the text is returned either way.
 			string log = "";
 
 			log += "Responce ------------------- \r\n";
@@ -155,6 +155,10 @@ namespace ElriBex.Proself.Connection.Log
 			}
 			log += "---------------------------- \r\n\r\n";
 			lastReq = "";
+			if (OutputResponseLog)
+			{
+				this.OutputLog(log);
+			}
 
 			return log;
 		}
@@ -231,6 +235,10 @@ namespace ElriBex.Proself.Connection.Log
 			log += "---------------------------- \r\n\r\n";
 			// Kept so a later exception log can show the request that led to it.
 			lastReq = log;
+			if (OutputRequestLog)
+			{
+				this.OutputLog(log);
+			}
 
 			return log;
 		}

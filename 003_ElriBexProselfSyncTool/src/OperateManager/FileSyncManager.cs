@@ -314,7 +314,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				try
 				{
 					string dt = connect.GetItemProperty(srcpath, SYNCDATE, PROPERTY_NAMESPACE);
-					if (dt != null && dt != null)
+					if (dt != null && dt != "")
 					{
 						FileInfo di = new FileInfo(dstpath);
 						di.LastWriteTime = DateTime.Parse(dt);
