@@ -44,8 +44,8 @@ namespace SyncToolBackup
 		/// </summary>
 		public static string GetSyncToolPath()
 		{
-			// The result ends with a backslash so a file name can be appended directly.
-			return System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + @"\";
+			// The result ends with the directory separator so a file name can be appended directly.
+			return System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath) + System.IO.Path.DirectorySeparatorChar;
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace SyncToolBackup
 				foreach (String folderPath in folderList)
 				{
 					// sync.psi の用の一時ディレクトリ作成
-					String tmpDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\Uploader";
+					String tmpDir = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Uploader");
 					// The directory is created before any file under it is deleted or written.
 					System.IO.Directory.CreateDirectory(tmpDir);
 
