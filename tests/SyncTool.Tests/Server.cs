@@ -28,6 +28,7 @@ namespace SyncTool.Tests
 		public void Dispose()
 		{
 			Run("stop " + Dir);
+			try { Directory.Delete(Path.GetDirectoryName(Dir), true); } catch (IOException) { }
 		}
 
 		public string Http { get { return "http://127.0.0.1:" + HttpPort + "/dav/"; } }
