@@ -97,7 +97,7 @@ namespace ElriBex.Proself.SyncTool.Forms
 			// DAVSyncProgress
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 12);
-			this.ClientSize = new System.Drawing.Size(400, 120);
+			this.ClientSize = new System.Drawing.Size(400, 128);
 			this.ControlBox = false;
 			this.Controls.Add(this.labelFile);
 			this.Controls.Add(this.labelCount);
