@@ -180,6 +180,45 @@ namespace SyncTool.Tests
 		}
 
 		[Fact]
+		public void ScheduleStartsASilentSyncAtItsMinute()
+		{
+			string folder;
+			WebDAVConnection conn = server.Connect(out folder);
+			string local = Temp.Make("local");
+			File.WriteAllText(Path.Combine(local, "s.txt"), "s");
+			SettingFile s = new SettingFile();
+			s.LocalPath = local;
+			s.ServerPath = folder;
+			s.ServerRoot = Root;
+			s.AuthInfo.UsrAcc = "user";
+			s.AuthInfo.Password = "pass";
+			s.SilentMode = true;
+			s.ActionConfrict = FileOperate.Upload;
+			s.ActionServerDelete = FileOperate.Upload;
+			s.ActionLocalDelete = FileOperate.Download;
+			DateTime now = DateTime.Now;
+			s.Schedule.Add(new ScheduleSetting(Week.Allday, now.Hour, (now.Minute + 1) % 60));
+			s.Schedule.Add(new ScheduleSetting((Week)(int)now.DayOfWeek, -1, now.Minute));
+			s.Save(SettingFile.GetDefaultSettingFilePath());
+
+			Form1 form = new Form1();
+			try
+			{
+				Call(form, "timer1_Tick");
+				while (Field(form, "sync") != null)
+				{
+					Thread.Sleep(50);
+					Application.DoEvents();
+				}
+				Assert.True(conn.FileExsists(folder + "s.txt"));
+			}
+			finally
+			{
+				form.NotifyIcon.Dispose();
+			}
+		}
+
+		[Fact]
 		public void SchedulesParseMatchAndSort()
 		{
 			Assert.Equal((int)DayOfWeek.Saturday, (int)Week.Saturday);
