@@ -5,7 +5,6 @@ using System.Web;
 using ElriBex.Proself.Connection.Exceptions;
 using ElriBex.Common.Resource;
 
-
 namespace ElriBex.Proself.Connection.Thread
 {
     /// <summary>
