@@ -31,7 +31,7 @@ namespace ElriBex.Proself.SyncTool.Forms
 		/// <summary>
 		/// 状態ビットから同期で行われる処理の表示文字列を返す
 		/// </summary>
-		public static string GetOperateText(int state)
+		private static string GetOperateText(int state)
 		{
 			bool local = (state & FileDataInfo.STATE_UPLOAD) != 0;
 			bool server = (state & FileDataInfo.STATE_DOWNLOAD) != 0;
