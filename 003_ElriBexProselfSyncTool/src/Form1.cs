@@ -64,6 +64,8 @@ namespace ElriBex.Proself.SyncTool
 		private SettingFile clSetting = null;
 		ResourceManager resources;
 		private ResourceManager iconResources = null;
+		// The UI thread's context, taken in Sync: FileSyncManager raises SyncFinshed on its own thread.
+		private SynchronizationContext uiContext = null;
 		static Mutex mutex = null;
 
 		/// <summary>
@@ -704,6 +706,7 @@ namespace ElriBex.Proself.SyncTool
 					sync = new FileSyncManager(setting.LocalPath + "\\", setting.ServerPath + "/", setting.ServerRoot, setting.SyncInfo, conn, isSilent, setting.BackupMode, setting.RemoveMode);
 				}
 				//Set event handler
+				uiContext = SynchronizationContext.Current;
 				sync.SyncFinshed += new EventHandler(sync_SyncFinshed);
 				sync.ListupFinshed += new EventHandler(sync_ListupFinshed);
 
@@ -882,6 +885,13 @@ namespace ElriBex.Proself.SyncTool
 
 		private void sync_SyncFinshed(object sender, EventArgs e)
 		{
+			// The icon and Application.Exit belong to the UI thread: under Mono, an icon set from
+			// the sync thread races the tray window's painting and can crash the program.
+			if(uiContext != null && SynchronizationContext.Current != uiContext)
+			{
+				uiContext.Post(delegate { sync_SyncFinshed(sender, e); }, null);
+				return;
+			}
 			notifyIcon1.Icon = (Icon)(iconResources.GetObject("icon1"));
 			sync = null;
 
