@@ -64,7 +64,9 @@ namespace ElriBex.Proself.SyncTool
 		private SettingFile clSetting = null;
 		ResourceManager resources;
 		private ResourceManager iconResources = null;
-		// The UI thread's context, taken in Sync: FileSyncManager raises SyncFinshed on its own thread.
+		/// <summary>
+		/// The UI thread's context, taken in Sync. FileSyncManager raises SyncFinshed on its own thread.
+		/// </summary>
 		private SynchronizationContext uiContext = null;
 		static Mutex mutex = null;
 
