@@ -1065,7 +1065,8 @@ namespace ElriBex.Proself.Connection {
                     throw new ArgumentException(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 56), "srcFile");
                 }
                 //OKなら結果はDownloadThreadに入れて返す
-                DownloadThread download = new DownloadThread(downFile,RequestServer+srcFile,startBytes, endBytes, policy,log,myCredentialCache,proxy,IsProself(RequestServer+srcFile));
+                string url = IsUriFullPath(srcFile) ? srcFile : RequestServer + srcFile;
+                DownloadThread download = new DownloadThread(downFile,url,startBytes, endBytes, policy,log,myCredentialCache,proxy,IsProself(url));
                 System.Threading.Thread thread = new System.Threading.Thread(new ThreadStart(download.Run));
                 thread.Name = "OblaNexFileDownloadThread";
                 download.Thread = thread;
@@ -1151,24 +1152,28 @@ namespace ElriBex.Proself.Connection {
 			}catch(WebException e) {
 				string reason = "";
                 WebExceptionProcess(e);
-				// ステータスコードで切り分け
-				switch (((HttpWebResponse)e.Response).StatusCode) {
-					// 存在しないDirectoryへのRequest
-					case HttpStatusCode.Forbidden:
-						reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 63);
-						break;
-                    case HttpStatusCode.MethodNotAllowed:
-                        reason = directory + ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 64);
-						break;
+				if(e.Response != null) {
+					// ステータスコードで切り分け
+					switch (((HttpWebResponse)e.Response).StatusCode) {
+						// 存在しないDirectoryへのRequest
+						case HttpStatusCode.Forbidden:
+							reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 63);
+							break;
+                        case HttpStatusCode.MethodNotAllowed:
+                            reason = directory + ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 64);
+							break;
 					
-					// 中間の際に見つからないコレクションがあり、作成出来なかった場合
-					case HttpStatusCode.Conflict:
-						reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 65);
-						break;
-                    // URI先がリソースをサポートしておらず、PUTできない。
-                    case HttpStatusCode.UnsupportedMediaType:
-                        reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 66);
-                        break;
+						// 中間の際に見つからないコレクションがあり、作成出来なかった場合
+						case HttpStatusCode.Conflict:
+							reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 65);
+							break;
+                        // URI先がリソースをサポートしておらず、PUTできない。
+                        case HttpStatusCode.UnsupportedMediaType:
+                            reason = ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 66);
+                            break;
+					}
+				} else {
+					reason = e.Message;
 				}
 				log.WriteLog(reason);
 				throw new Exceptions.MkColException(directory,reason,e) ;
@@ -1252,9 +1257,11 @@ namespace ElriBex.Proself.Connection {
 			}catch(WebException e) {
 				
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-				if(status == HttpStatusCode.Forbidden){
-					log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 72));
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+					if(status == HttpStatusCode.Forbidden){
+						log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 72));
+					}
 				}
 				throw new Exceptions.PropFindException(file,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 73) ,e);
 			}catch(InvalidOperationException e) {
@@ -1323,8 +1330,10 @@ namespace ElriBex.Proself.Connection {
 				lock(typeof(LogManager)) {
 					log.WriteLog(responce);
 				}
-				// ストリームを返す
-                return responce.GetResponseStream();
+				// ストリームを返す。呼び出し側が閉じるので、finally ではレスポンスを閉じない
+                Stream stream = responce.GetResponseStream();
+                responce = null;
+                return stream;
 
 			//エラー処理、発行時例外
 			}catch(ArgumentNullException e) {
@@ -1344,9 +1353,11 @@ namespace ElriBex.Proself.Connection {
 			}catch(WebException e) {
 				
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-				if(status == HttpStatusCode.NotFound){
-					log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 79));
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+					if(status == HttpStatusCode.NotFound){
+						log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 79));
+					}
 				}
 				throw new Exceptions.PropFindException(file,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 80) ,e);
 			}catch(InvalidOperationException e) {
@@ -1764,15 +1775,17 @@ namespace ElriBex.Proself.Connection {
 			}catch(WebException e) {
 				
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-                switch (status) {
-                    case HttpStatusCode.Forbidden:
-                        log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 92));
-                        break;
-                    case HttpStatusCode.NotFound:
-                        log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 93));
-                        break;
-                }
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+                    switch (status) {
+                        case HttpStatusCode.Forbidden:
+                            log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 92));
+                            break;
+                        case HttpStatusCode.NotFound:
+                            log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 93));
+                            break;
+                    }
+				}
 				throw new Exceptions.PropFindException(file,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 94) ,e);
 			}catch(InvalidOperationException e) {
 				
@@ -1900,14 +1913,15 @@ namespace ElriBex.Proself.Connection {
 				mesg += "</D:prop>";
 				mesg += "</D:propfind>";
 
+                NameValueCollection headers = new NameValueCollection();
+                // Depth 0 limits the answer to the collection itself; headers go in before the body.
+                headers.Add("Depth", "0");
+
                 if (IsUriFullPath(file)) {
-					request =  MakeRequest(file,"PROPFIND",mesg);
+					request =  MakeRequest(file,"PROPFIND",mesg,headers);
 				}else{
-					request =  MakeRequest(RequestServer+file,"PROPFIND",mesg);
+					request =  MakeRequest(RequestServer+file,"PROPFIND",mesg,headers);
 				}
-                // Depth is added after the body is written, so the header list must still be open
-                // to changes at this point.
-                request.Headers.Add("Depth", "0");
 				#endregion
 				// PROPFIND リクエストを発行する。
 				lock(typeof(LogManager)) {
@@ -1940,9 +1954,11 @@ namespace ElriBex.Proself.Connection {
 			
 			}catch(WebException e) {
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-				if(status == HttpStatusCode.Forbidden){
-					log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 104));
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+					if(status == HttpStatusCode.Forbidden){
+						log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 104));
+					}
 				}
 				throw new Exceptions.PropFindException(file,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 105) ,e);
 			}catch(InvalidOperationException e) {
@@ -1959,10 +1975,9 @@ namespace ElriBex.Proself.Connection {
             if (proselfVersion.CompareTo(new Version(1, 21)) < 0) return;
 			NameValueCollection headers = new NameValueCollection();
             headers.Add("X-NG-FILEEXPIRE","");
-            // The time part is always the literal 00:00:00. In a custom format string "/" is
-            // replaced by the current culture's date separator, so the text depends on the thread
-            // culture.
-            PutProperty(path, "expire", expire.ToString("yyyy/MM/dd 00:00:00"),"http://www.vendor.example/proself/",headers);
+            // The time part is always the literal 00:00:00. The invariant culture keeps "/" and
+            // ":" as they are, whatever the thread culture.
+            PutProperty(path, "expire", expire.ToString("yyyy/MM/dd 00:00:00", System.Globalization.CultureInfo.InvariantCulture),"http://www.vendor.example/proself/",headers);
         }
  		#region プロパティの変更
  		/// <summary>
@@ -2005,7 +2020,7 @@ namespace ElriBex.Proself.Connection {
 				mesg.Append("<D:propertyupdate xmlns:D=\"DAV:\" xmlns:Z=\"" + nameSpace + "\">");
 				mesg.Append("<D:set>");
 				mesg.Append("<D:prop>");
-				mesg.Append("<Z:" + propName + ">"+propValue+"</Z:" + propName + ">");
+				mesg.Append("<Z:" + propName + ">"+System.Security.SecurityElement.Escape(propValue)+"</Z:" + propName + ">");
 				mesg.Append("</D:prop>");
 				mesg.Append("</D:set>");
 				mesg.Append("</D:propertyupdate>");
@@ -2053,9 +2068,11 @@ namespace ElriBex.Proself.Connection {
 			
 			}catch(WebException e) {
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-				if(status == HttpStatusCode.Forbidden){
-					log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 112));
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+					if(status == HttpStatusCode.Forbidden){
+						log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 112));
+					}
 				}
 				throw new Exceptions.WebDAVException(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 113) ,e);
 			}catch(InvalidOperationException e) {
@@ -2145,9 +2162,11 @@ namespace ElriBex.Proself.Connection {
 			
 			}catch(WebException e) {
 				WebExceptionProcess(e);
-				HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-				if(status == HttpStatusCode.Forbidden){
-					log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 120));
+				if(e.Response != null) {
+					HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+					if(status == HttpStatusCode.Forbidden){
+						log.WriteLog(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 120));
+					}
 				}
 				throw new Exceptions.WebDAVException(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 121) ,e);
 			}catch(InvalidOperationException e) {
@@ -2226,7 +2245,7 @@ namespace ElriBex.Proself.Connection {
         public virtual Boolean IsCollection(string path) {
             string type     = GetItemProperty(path ,"resourcetype","DAV:");
             //コレクションはResourceTypeにcollectionを持っている。
-            if(type.IndexOf("collection") != -1) {
+            if(type != null && type.IndexOf("collection") != -1) {
                 return true;
             }
             return false;
@@ -2419,10 +2438,12 @@ namespace ElriBex.Proself.Connection {
             } catch (WebException e) {
 
                 WebExceptionProcess(e);
-                HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
-                if (status == HttpStatusCode.Forbidden) {
-                    log.WriteLog("");
-                }
+				if(e.Response != null) {
+                    HttpStatusCode status = ((HttpWebResponse)e.Response).StatusCode;
+                    if (status == HttpStatusCode.Forbidden) {
+                        log.WriteLog("");
+                    }
+				}
                 throw new Exceptions.WebDAVException(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(WebDAVConnection), 126), e);
             } catch (InvalidOperationException e) {
 

@@ -50,8 +50,14 @@ namespace SyncTool.Tests
 			Assert.Equal("x1", conn.GetItemProperty(folder + "a b#.txt", "SyncDate", "http://example.test/ns/"));
 			conn.RemoveProperty(folder + "a b#.txt", "SyncDate", "http://example.test/ns/");
 			Assert.Equal("", conn.GetItemProperty(folder + "a b#.txt", "SyncDate", "http://example.test/ns/"));
+			conn.PutProperty(folder + "a b#.txt", "Note", "Tom & <Jerry>", "http://example.test/ns/");
+			Assert.Equal("Tom &amp; &lt;Jerry&gt;", conn.GetItemProperty(folder + "a b#.txt", "Note", "http://example.test/ns/"));
+			using (StreamReader r = new StreamReader(conn.GetItemProperty(folder + "a b#.txt")))
+				Assert.Contains("Tom &amp; &lt;Jerry&gt;", r.ReadToEnd());
 
 			conn.FileMakeDirectory(folder + "sub/");
+			using (StreamReader r = new StreamReader(conn.GetCollectionProperty(folder, "getlastmodified")))
+				Assert.Single(System.Text.RegularExpressions.Regex.Matches(r.ReadToEnd(), "<D:response"));
 			Assert.True(conn.FileCopy(folder + "a b#.txt", folder + "sub/c.txt", false));
 			Assert.True(conn.FileMove(folder + "sub/c.txt", folder + "sub/d.txt", true));
 			string root = "http://127.0.0.1:" + server.HttpPort + "/";
@@ -65,6 +71,41 @@ namespace SyncTool.Tests
 
 			Assert.True(conn.FileRemove(folder + "sub/"));
 			Assert.False(conn.FileExsists(folder + "sub/d.txt"));
+		}
+
+		[Fact]
+		public void DownloadResumesPastFourGigabytes()
+		{
+			string folder;
+			WebDAVConnection conn = server.Connect(out folder);
+			conn.RequestServer = server.Http;
+			long size = (1L << 32) - 6;
+			string big = Path.Combine(server.Dir, "www", "dav", folder.Substring(server.Http.Length), "big.bin");
+			using (FileStream fs = new FileStream(big, FileMode.Create))
+			{
+				fs.SetLength(size);
+				fs.Seek(-10, SeekOrigin.End);
+				fs.Write(System.Text.Encoding.ASCII.GetBytes("0123456789"), 0, 10);
+			}
+			string down = Path.Combine(Temp.Make("big"), "big.bin");
+			Assert.Null(Wait(conn.FileDownload(down, folder.Substring(server.Http.Length) + "big.bin", size - 10)).Errors);
+			using (FileStream fs = new FileStream(down, FileMode.Open))
+			{
+				Assert.Equal(size, fs.Length);
+				byte[] tail = new byte[10];
+				fs.Seek(-10, SeekOrigin.End);
+				fs.Read(tail, 0, 10);
+				Assert.Equal("0123456789", System.Text.Encoding.ASCII.GetString(tail));
+			}
+		}
+
+		[Fact]
+		public void FailuresWithoutAnAnswerKeepTheirOwnExceptions()
+		{
+			WebDAVConnection conn = new WebDAVConnection(new CustomCertificatePolicy(), new LogManager());
+			string nowhere = "http://nowhere.invalid/dav/";
+			Assert.Throws<MkColException>(() => conn.FileMakeDirectory(nowhere));
+			Assert.Throws<PropFindException>(() => conn.GetCollectionPropertyList(nowhere));
 		}
 
 		[Fact]

@@ -261,7 +261,7 @@ namespace ElriBex.Proself.Connection.Exceptions
     /// </summary>
     public class ResponsePropertyException : Exception
     {
-        private string RequestXml { get { return requestXml; } }
+        public string RequestXml { get { return requestXml; } }
 
         private string requestXml = "";
 

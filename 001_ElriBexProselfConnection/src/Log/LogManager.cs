@@ -192,10 +192,13 @@ namespace ElriBex.Proself.Connection.Log
 
 			log += "---------------------------- \r\n\r\n";
 
-			//直前のrequest情報も表示
-			this.OutputLog(lastReq);
+			if (OutputExceptionLog)
+			{
+				//直前のrequest情報も表示
+				this.OutputLog(lastReq);
 
-			this.OutputLog(log);
+				this.OutputLog(log);
+			}
 			return log;
 		}
 

@@ -90,9 +90,9 @@ namespace ElriBex.Proself.Connection.Thread
 						// Both bounds are inclusive: AddRange(100, 199) asks for 100 bytes;
 						// AddRange(100) asks from byte 100 to the end.
 						if (endBytes >= 0)
-							req.AddRange((int)startBytes, (int)endBytes);
+							req.AddRange(startBytes, endBytes);
 						else
-							req.AddRange((int)startBytes);
+							req.AddRange(startBytes);
 
 					}
 					// クライアント証明書
