@@ -64,25 +64,32 @@ namespace ElriBex.Common.Encryption
 			  decFile = fileName + ".dec";
 		  }
 
-	      FileStream dstStream = new FileStream( decFile,  FileMode.Create, FileAccess.Write );
-
-		  Byte[] buffer = new Byte[256];
-
-	      while( true )
+	      FileStream dstStream = null;
+	      // 鍵違いや壊れたファイルで復号が例外になっても、両方のファイルを閉じる
+	      try
 	      {
-	        int readSize = csDecrypt.Read(buffer, 0, buffer.Length );
+	        dstStream = new FileStream( decFile,  FileMode.Create, FileAccess.Write );
 
-	        if( readSize<=0 ){
-	          break;
+		    Byte[] buffer = new Byte[256];
+
+	        while( true )
+	        {
+	          int readSize = csDecrypt.Read(buffer, 0, buffer.Length );
+
+	          if( readSize<=0 ){
+	            break;
+	          }
+
+	          dstStream.Write( buffer, 0, readSize );
 	        }
 
-	        dstStream.Write( buffer, 0, readSize );
+	        csDecrypt.Close();
 	      }
-
-	      csDecrypt.Close();
-
-	      srcStream.Close();
-	      dstStream.Close();
+	      finally
+	      {
+	        srcStream.Close();
+	        if( dstStream != null ) dstStream.Close();
+	      }
 	    }
 	}
 }

@@ -59,7 +59,10 @@ namespace ElriBex.Common.File
 			SHFILEINFO fileInfo = new SHFILEINFO();
 			ShellFileInfoFlags flags = ShellFileInfoFlags.SHGFI_ICON | ShellFileInfoFlags.SHGFI_SMALLICON;
 			Shell32.SHGetFileInfo( filePath, 0, out fileInfo, Marshal.SizeOf( typeof( SHFILEINFO ) ), flags );
-			return Icon.FromHandle( fileInfo.hIcon );
+			// 複製を返し、シェルが作ったアイコンハンドルは破棄する
+			Icon icon = (Icon)Icon.FromHandle( fileInfo.hIcon ).Clone();
+			Shell32.DestroyIcon( fileInfo.hIcon );
+			return icon;
 		}
 
 		public static Icon GetLargeFileIcon( string filePath )
@@ -67,7 +70,10 @@ namespace ElriBex.Common.File
 			SHFILEINFO fileInfo = new SHFILEINFO();
 			ShellFileInfoFlags flags = ShellFileInfoFlags.SHGFI_ICON | ShellFileInfoFlags.SHGFI_LARGEICON;
 			Shell32.SHGetFileInfo( filePath, 0, out fileInfo, Marshal.SizeOf( typeof( SHFILEINFO ) ), flags );
-			return Icon.FromHandle( fileInfo.hIcon );
+			// 複製を返し、シェルが作ったアイコンハンドルは破棄する
+			Icon icon = (Icon)Icon.FromHandle( fileInfo.hIcon ).Clone();
+			Shell32.DestroyIcon( fileInfo.hIcon );
+			return icon;
 		}
 
 		public static string GetTypeName( string filePath )

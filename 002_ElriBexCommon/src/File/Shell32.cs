@@ -22,6 +22,8 @@ namespace ElriBex.Common.File
 		public static extern IntPtr GetSystemMenu(IntPtr hWnd, UInt32 bRevert);
 		[DllImport( "USER32.DLL" )]
 		public static extern UInt32 RemoveMenu(IntPtr hMenu,UInt32 nPosition, UInt32 wFlags);
+		[DllImport( "USER32.DLL" )]
+		internal static extern bool DestroyIcon(IntPtr hIcon);
 
 		internal const uint SC_CLOSE = 0xF060;
 		internal const uint MF_BYCOMMAND = 0x00000000;
