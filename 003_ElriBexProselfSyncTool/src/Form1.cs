@@ -1016,13 +1016,22 @@ namespace ElriBex.Proself.SyncTool
 				
 				if(setting.Load(SettingFile.GetDefaultSettingFilePath()))
 				{
-					//Remove sync information file
+					//Not beneath a running synchronization
+					if(sync != null)
+					{
+						MessageBox.Show(ResourceMessage.GetMessage(typeof(Form1), 1), ResourceMessage.GetMessage(typeof(Form1), 2), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						return;
+					}
+
+					//Remove sync information file; if it stays, nothing is removed
 					try
 					{
 						File.Delete(SettingFile.GetDefaultSyncInfoFilePath());
 					}
-					catch(Exception)
+					catch(Exception ex)
 					{
+						MessageBox.Show(String.Format(ResourceMessage.GetMessage(typeof(Form1), 7), ex.Message), ResourceMessage.GetMessage(typeof(Form1), 8), MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return;
 					}
 
 					//Remove all files from local
@@ -1063,13 +1072,22 @@ namespace ElriBex.Proself.SyncTool
 						return;
 					}
 
-					//Remove sync information file
+					//Not beneath a running synchronization
+					if(sync != null)
+					{
+						MessageBox.Show(ResourceMessage.GetMessage(typeof(Form1), 1), ResourceMessage.GetMessage(typeof(Form1), 2), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+						return;
+					}
+
+					//Remove sync information file; if it stays, nothing is removed
 					try
 					{
 						File.Delete(SettingFile.GetDefaultSyncInfoFilePath());
 					}
-					catch(Exception)
+					catch(Exception ex)
 					{
+						MessageBox.Show(String.Format(ResourceMessage.GetMessage(typeof(Form1), 7), ex.Message), ResourceMessage.GetMessage(typeof(Form1), 8), MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return;
 					}
 
 					//Remove server data

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using ElriBex.Proself.Connection;
 using Xunit;
 
@@ -73,6 +76,37 @@ namespace SyncTool.Tests
 	[CollectionDefinition("server")]
 	public class ServerCollection : ICollectionFixture<Server>
 	{
+	}
+
+	/// <summary>
+	/// Answers each modal window (a message box too) that opens while an action runs, on any
+	/// thread, and returns their captions in order.
+	/// </summary>
+	public static class Dialogs
+	{
+		public static List<string> Answer(DialogResult answer, Action action)
+		{
+			List<string> captions = new List<string>();
+			HashSet<Form> answered = new HashSet<Form>();
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				Form[] open;
+				try { open = Application.OpenForms.Cast<Form>().ToArray(); }
+				catch (InvalidOperationException) { return; } // a form opened or closed meanwhile: the next tick sees it
+				foreach (Form f in open)
+					if (f.Modal && answered.Add(f))
+					{
+						captions.Add(f.Text);
+						f.BeginInvoke((MethodInvoker)delegate { f.DialogResult = answer; });
+					}
+			};
+			timer.Start();
+			try { action(); }
+			finally { timer.Dispose(); }
+			return captions;
+		}
 	}
 
 	public static class Temp

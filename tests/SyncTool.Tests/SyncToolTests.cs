@@ -3,6 +3,8 @@ using System.Collections;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -177,6 +179,9 @@ namespace SyncTool.Tests
 			Assert.False(t.SyncOnStart);
 			Assert.True(t.LogManager.FileOption);
 			Assert.False(new SettingFile().Load(path + ".none"));
+
+			using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))
+				Assert.Equal(new[] { "Settings" }, Dialogs.Answer(DialogResult.OK, () => Assert.False(s.Save(path))));
 		}
 
 		[Fact]
@@ -216,6 +221,135 @@ namespace SyncTool.Tests
 			{
 				form.NotifyIcon.Dispose();
 			}
+		}
+
+		private void WaitForSync(Form1 form)
+		{
+			while (Field(form, "sync") != null)
+			{
+				Thread.Sleep(50);
+				Application.DoEvents();
+			}
+		}
+
+		[Fact]
+		public void MaintenanceEmptiesOneSideThenSyncs()
+		{
+			string folder;
+			WebDAVConnection conn = server.Connect(out folder);
+			string local = Temp.Make("local"), record = SettingFile.GetDefaultSyncInfoFilePath();
+			File.WriteAllText(Path.Combine(local, "l.txt"), "l");
+			string other = Path.Combine(Temp.Make("other"), "s.txt");
+			File.WriteAllText(other, "s");
+			conn.FileUpload(other, folder + "s.txt", 0, false).Thread.Join();
+			SettingFile s = new SettingFile();
+			s.LocalPath = local;
+			s.ServerPath = folder;
+			s.ServerRoot = Root;
+			s.AuthInfo.UsrAcc = "user";
+			s.AuthInfo.Password = "pass";
+			s.Save(SettingFile.GetDefaultSettingFilePath());
+
+			Form1 form = new Form1();
+			try
+			{
+				// A record that cannot be deleted, or a sync still running, stops both before anything is removed.
+				Directory.CreateDirectory(record);
+				Assert.Equal(new[] { "Download all", "Error" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuDownloadAll_Click")));
+				Assert.Equal(new[] { "Upload all", "Error" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuUploadAll_Click")));
+				Directory.Delete(record);
+				FieldInfo sync = typeof(Form1).GetField("sync", BindingFlags.NonPublic | BindingFlags.Instance);
+				sync.SetValue(form, new FileSyncManager(local + "\\", folder, Root, record, conn, true, false, false));
+				Assert.Equal(new[] { "Download all", "SyncTool" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuDownloadAll_Click")));
+				Assert.Equal(new[] { "Upload all", "SyncTool" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuUploadAll_Click")));
+				sync.SetValue(form, null);
+				Assert.True(File.Exists(Path.Combine(local, "l.txt")));
+				Assert.True(conn.FileExsists(folder + "s.txt"));
+
+				File.WriteAllText(record, "");
+				Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuReset_Click"));
+				Assert.False(File.Exists(record));
+
+				Dialogs.Answer(DialogResult.Yes, () => { Call(form, "menuDownloadAll_Click"); WaitForSync(form); });
+				Assert.False(File.Exists(Path.Combine(local, "l.txt")));
+				Assert.Equal("s", File.ReadAllText(Path.Combine(local, "s.txt")));
+
+				File.WriteAllText(Path.Combine(local, "u.txt"), "u");
+				conn.FileUpload(other, folder + "gone.txt", 0, false).Thread.Join();
+				Dialogs.Answer(DialogResult.Yes, () => { Call(form, "menuUploadAll_Click"); WaitForSync(form); });
+				Assert.False(conn.FileExsists(folder + "gone.txt"));
+				Assert.True(conn.FileExsists(folder + "s.txt"));
+				Assert.True(conn.FileExsists(folder + "u.txt"));
+			}
+			finally
+			{
+				form.NotifyIcon.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// A WebDAV request the program itself never sends (LOCK, UNLOCK); returns the Lock-Token header.
+		/// </summary>
+		private static string Dav(string method, string url, string lockToken)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+			request.Method = method;
+			request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("user:pass"));
+			if (lockToken != null)
+				request.Headers["Lock-Token"] = lockToken;
+			else
+			{
+				byte[] body = System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><D:lockinfo xmlns:D=\"DAV:\"><D:lockscope><D:exclusive/></D:lockscope><D:locktype><D:write/></D:locktype></D:lockinfo>");
+				request.ContentType = "text/xml";
+				request.ContentLength = body.Length;
+				using (Stream stream = request.GetRequestStream())
+					stream.Write(body, 0, body.Length);
+			}
+			using (WebResponse response = request.GetResponse())
+				return response.Headers["Lock-Token"];
+		}
+
+		[Fact]
+		public void BackupModeMovesOnlyWhatReachedTemp()
+		{
+			string folder;
+			WebDAVConnection conn = server.Connect(out folder);
+			string backup = folder + "Backup/photos/", temp = folder + "Temp/photos/";
+			conn.FileMakeDirectory(folder + "Backup/");
+			conn.FileMakeDirectory(backup);
+			string local = Temp.Make("local"), record = Path.Combine(Temp.Make("rec"), "sync.psi");
+			Func<FileSyncManager> backupRun = delegate
+			{
+				FileSyncManager m = new FileSyncManager(local + "\\", backup, Root, record, conn, true, true, false,
+					FileOperate.Download, FileOperate.Upload, FileOperate.Delete);
+				Dialogs.Answer(DialogResult.Yes, () => Wait(m.Start()));
+				return m;
+			};
+			File.WriteAllText(Path.Combine(local, "p1.txt"), "1");
+			backupRun();
+			Assert.True(conn.FileExsists(backup + "p1.txt"));
+
+			// The backup copy is locked, so the move from Temp fails: the new upload stays in Temp and the run ends in error.
+			string token = Dav("LOCK", backup + "p1.txt", null);
+			File.WriteAllText(Path.Combine(local, "p1.txt"), "11");
+			File.SetLastWriteTime(Path.Combine(local, "p1.txt"), DateTime.Now.AddSeconds(10));
+			Form1.Result = 0;
+			backupRun();
+			Assert.Equal(3, Form1.Result);
+			Assert.True(conn.FileExsists(temp + "p1.txt"));
+			Dav("UNLOCK", backup + "p1.txt", token);
+
+			// The backup copy is then deleted: the copy still in Temp is moved, and every item ends finished.
+			conn.FileRemove(backup + "p1.txt");
+			Assert.All(backupRun().ModifiedItems.Cast<FileDataInfo>(), item => Assert.True(item.OperateFinished));
+			Assert.True(conn.FileExsists(backup + "p1.txt"));
+
+			// An upload to Temp that fails, and that the user lets the run go past, is neither finished nor moved.
+			conn.FileMakeDirectory(temp + "p2.txt/");
+			File.WriteAllText(Path.Combine(local, "p2.txt"), "2");
+			FileDataInfo p2 = backupRun().ModifiedItems.Cast<FileDataInfo>().Single(item => item.FileData.FileName == "/p2.txt");
+			Assert.False(p2.OperateFinished);
+			Assert.False(conn.FileExsists(backup + "p2.txt"));
 		}
 
 		[Fact]

@@ -110,23 +110,23 @@ namespace ElriBex.Proself.SyncTool.Forms
 				MessageBox.Show(this,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),5),ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),6),MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return false;
 			}
+			if(!this.checkBox2.Checked)
+			{
+				// Schedules exist while sign-in is off. Cancel aborts the save; OK turns sign-in
+				// back on, and the account is then checked below like a sign-in set by hand.
+				if(this.listBox1.Items.Count>0)
+				{
+					DialogResult res = MessageBox.Show(this,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),9),ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),10),MessageBoxButtons.OKCancel,MessageBoxIcon.Warning);
+					if(res == DialogResult.Cancel){return false;}
+					this.checkBox2.Checked = true;
+				}
+			}
 			if(this.checkBox2.Checked)
 			{
 				if(this.textBox3.Text=="")
 				{
 					MessageBox.Show(this,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),7),ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),8),MessageBoxButtons.OK,MessageBoxIcon.Error);
 					return false;
-				}
-			}
-			else
-			{
-				// Schedules exist while sign-in is off. Cancel aborts the save; OK turns sign-in
-				// back on, so the account and password boxes are stored below.
-				if(this.listBox1.Items.Count>0)
-				{
-					DialogResult res = MessageBox.Show(this,ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),9),ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),10),MessageBoxButtons.OKCancel,MessageBoxIcon.Warning);
-					if(res == DialogResult.Cancel){return false;}
-					this.checkBox2.Checked = true;
 				}
 			}
 
@@ -426,18 +426,21 @@ namespace ElriBex.Proself.SyncTool.Forms
 				return;
 			}
 
-			setting.Save(settingfile);
-			
-			// The sync info file is deleted only after the settings are written. Errors are
-			// swallowed because the save has already happened.
-			this.Close();
-
+			// The sync info file of the old folders is deleted before the settings are written.
+			// When it cannot be deleted, or the save fails, the dialog stays open.
 			string syncinfo = Settings.SettingFile.GetDefaultSyncInfoFilePath();
 			try
 			{
 				if(isdel) System.IO.File.Delete(syncinfo);
 			}
-			catch(Exception){}
+			catch(Exception ex)
+			{
+				MessageBox.Show(this,String.Format(ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),59),ex.Message),ElriBex.Common.Resource.ResourceMessage.GetMessage(typeof(Option),14),MessageBoxButtons.OK,MessageBoxIcon.Error);
+				return;
+			}
+
+			if(!setting.Save(settingfile))return;
+			this.Close();
 		}
 
 		private void button2_Click(object sender, System.EventArgs e)
@@ -522,6 +525,7 @@ namespace ElriBex.Proself.SyncTool.Forms
 				this.listBox1.Items.Clear();
 				this.listBox1.Items.AddRange(ss);
 			}
+			se.Dispose();
 		}
 
 		private void button7_Click(object sender, System.EventArgs e)
@@ -540,6 +544,7 @@ namespace ElriBex.Proself.SyncTool.Forms
 				this.listBox1.Items.Clear();
 				this.listBox1.Items.AddRange(ss);
 			}
+			se.Dispose();
 		}
 
 		private void button8_Click(object sender, System.EventArgs e)

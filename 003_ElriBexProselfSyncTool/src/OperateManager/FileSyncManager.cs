@@ -269,7 +269,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 						throw new FileOperateCanceledException();
 				}
 			}
-			if (isBackUpMode)
+			if (isBackUpMode && result)
 				backupMoveList.Add(dstpath);
 			return result;
 		}
@@ -346,7 +346,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				localfile.CheckSyncInfo(localpath, false);
 
 				string collectionName = serverpath.Substring(serverroot.Length);
-				string[] collectionNames = collectionName.Split('/');
+				string[] collectionNames = collectionName.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 				string collectionPath = serverroot;
 				for (int i = 0; i < collectionNames.Length; i++)
 				{
@@ -413,6 +413,8 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 
 		private void FileOperateCopyBackup()
 		{
+			//移動できなかったファイルは Temp に残し、エラーとして呼び出し元に返す
+			Exception error = null;
 			try
 			{
 				progress.SetTotalFiles(backupMoveList.Count * 1024 * 1024, backupMoveList.Count);
@@ -466,14 +468,18 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 						else
 							connect.FileMove(localServerPath, backupPath, true);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
+						error = ex;
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				error = ex;
 			}
+			if (error != null)
+				throw error;
 			if (connect.FileExsists(tempPath))
 				connect.FileRemove(tempPath);
 			connect.FileMakeDirectory(tempPath);
@@ -579,6 +585,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				else
 				{
 					backupMoveList.Add(srcpath);
+					result = true;
 				}
 			}
 			//sync情報を改ざん
@@ -608,6 +615,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 
 		private bool FileOperateBackup(FileDataInfo fdi, string localFilePath, string serverFilePath, string filename)
 		{
+			bool result = true;
 			serverFilePath = serverFilePath.Replace(serverpath, tempPath);
 
 			if ((fdi.State & STATE_COLLECTION) != 0)
@@ -636,7 +644,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 			{
 				//コンフリクト:削除 : 削除は行われないので作成と同じように処理する
 				progress.SetFileName(localFilePath, serverFilePath, fdi.Size);
-				UploadSub(localFilePath, serverFilePath);
+				result = UploadSub(localFilePath, serverFilePath);
 			}
 			else if ((fdi.State & SERVER_CHANGED) != 0)
 			{
@@ -645,9 +653,9 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 			else
 			{
 				progress.SetFileName(localFilePath, serverFilePath, fdi.Size);
-				UploadSub(localFilePath, serverFilePath);
+				result = UploadSub(localFilePath, serverFilePath);
 			}
-			return true;
+			return result;
 		}
 		private bool FileOperateUpdate(FileDataInfo fdi, string localpath, string serverpath, string filename)
 		{

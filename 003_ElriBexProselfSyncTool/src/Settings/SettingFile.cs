@@ -425,8 +425,7 @@ namespace ElriBex.Proself.SyncTool.Settings
 			// succeeds.
 			Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 			StreamWriter writer = null;
-			// IO errors are caught and ignored, so Save returns true whether or not the file was
-			// written.
+			// An IO error is shown and Save returns false, so the caller knows nothing was written.
 			try
 			{
 				writer = new StreamWriter(filePath,false);
@@ -506,8 +505,13 @@ namespace ElriBex.Proself.SyncTool.Settings
 				writer.Close();
 				
 			}
-			catch(IOException)
+			catch(IOException e)
 			{
+				MessageBox.Show(String.Format(ResourceMessage.GetMessage(typeof(SettingFile), 16),e.Message),
+								ResourceMessage.GetMessage(typeof(SettingFile), 17),
+								MessageBoxButtons.OK,
+								MessageBoxIcon.Error);
+				return false;
 			}
 			finally
 			{

@@ -47,13 +47,15 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 		{
 			// ファイルリストを初期化する
 			FileUpDate.Clear();
+			FileUpDateTable.Clear();
 
+			FileStream fileStream = null;
 			try{
 				/* ファイルオープン処理 */
 				if(!File.Exists(FileName)){
 					return false;
 				}
-				FileStream fileStream = new FileStream(FileName, FileMode.Open,FileAccess.Read,FileShare.Read);
+				fileStream = new FileStream(FileName, FileMode.Open,FileAccess.Read,FileShare.Read);
 				BinaryReader binaryReader = new BinaryReader(fileStream);
 				// 内容の読み込み
 				int num = 0;
@@ -76,6 +78,8 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 			}catch(Exception e){
 				System.Console.Write(e.Message);
 				return false;
+			}finally{
+				if(fileStream != null) fileStream.Close();
 			}
 			return true;
 		}
@@ -90,9 +94,10 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 			// With an empty list the record file is neither created nor truncated, so an older
 			// record stays on disk.
 			if(FileUpDate.Count>0){
+				FileStream fileStream = null;
 				try{
 					// ファイルオープン処理
-					FileStream fileStream = new FileStream(FileName, FileMode.Create);
+					fileStream = new FileStream(FileName, FileMode.Create);
 					BinaryWriter binaryWriter = new BinaryWriter(fileStream);
 					// ファイル情報の書き込み
 					for(int i=0; i<FileUpDate.Count; i++){
@@ -109,6 +114,8 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 				}catch(Exception e){
 					System.Console.Write(e.Message);
 					return false;
+				}finally{
+					if(fileStream != null) fileStream.Close();
 				}
 			}else{
 				return true;
