@@ -82,8 +82,11 @@ namespace SyncToolBackup
 		/// </returns>
 		public int main()
 		{
-			// コマンドライン構築
-			this.ParseXML();
+			// コマンドライン構築。設定ファイルかオプションが不正なら何も実行しない
+			if (!this.ParseXML())
+			{
+				return 3;
+			}
 
 			// コマンドライン実行
 			foreach (String command in commandLineList)
@@ -121,6 +124,7 @@ namespace SyncToolBackup
 				{
 					// 起動失敗
 					System.Windows.Forms.MessageBox.Show("Webバックアップツールの起動に失敗しました。 \r\n\r\n" + e.Message, "エラー", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+					return 3;
 				}
 
 				// This message is shown once per folder, not once for the whole run.
@@ -137,7 +141,8 @@ namespace SyncToolBackup
 		/// <summary>
 		/// XMLをParseし、コマンドラインに変換する
 		/// </summary>
-		private void ParseXML()
+		/// <returns>設定ファイルとオプションが正しく読めたら true</returns>
+		private bool ParseXML()
 		{
 			try
 			{
@@ -243,9 +248,8 @@ namespace SyncToolBackup
 				else
 				{
 					System.Windows.Forms.MessageBox.Show("起動パラメータの指定が間違っています。/B /R /D のいずれかを指定してください。", "エラー", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-					// Returning here leaves commandLineList empty, so main runs nothing and
-					// returns 0.
-					return;
+					// main runs nothing and returns 3.
+					return false;
 				}
 
 				// コマンドラインの作成
@@ -290,12 +294,14 @@ namespace SyncToolBackup
 				}
 
 				#endregion
+				return true;
 			}
 			catch (System.Exception e)
 			{
-				// Any failure, including a missing file or bad XML, is only reported. Commands
-				// already added stay in the list and still run.
+				// Any failure, including a missing file or bad XML, is reported, and main runs none
+				// of the folders and returns 3.
 				System.Windows.Forms.MessageBox.Show("設定ファイルの読み込みに失敗しました。 \r\n\r\n" + e.Message, "エラー", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+				return false;
 			}
 		}
 

@@ -20,16 +20,29 @@ namespace SyncTool.Tests
 
 		private int Run(string exe, string args)
 		{
-			ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(Server.Root, "bin", "Debug", exe) + " " + args);
+			return Run(Path.Combine(Server.Root, "bin", "Debug", exe), args, false);
+		}
+
+		/// <summary>
+		/// With clickOk, the OK button of each message box that the program shows is clicked (xdotool).
+		/// </summary>
+		private int Run(string path, string args, bool clickOk)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("mono", path + " " + args);
 			info.UseShellExecute = false;
 			info.WorkingDirectory = dir;
 			info.EnvironmentVariables["MONO_IOMAP"] = "all";
 			info.EnvironmentVariables["XDG_CONFIG_HOME"] = "cfg";
 			Process p = Process.Start(info);
-			if (!p.WaitForExit(120000))
+			for (int i = 0; !p.WaitForExit(250); i++)
 			{
-				p.Kill();
-				Assert.Fail(exe + " " + args + " did not end");
+				if (i == 480)
+				{
+					p.Kill();
+					Assert.Fail(path + " " + args + " did not end");
+				}
+				if (clickOk)
+					Process.Start(new ProcessStartInfo("xdotool", "search --onlyvisible --name ^OK$ mousemove --window %1 5 5 click 1") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }).WaitForExit();
 			}
 			return p.ExitCode;
 		}
@@ -89,6 +102,14 @@ namespace SyncTool.Tests
 			Assert.Equal(0, Run("SyncToolBackup.exe", "bk.xml /D"));
 			Assert.False(conn.FileExsists(backup + "photos/"));
 			Assert.False(File.Exists(Path.Combine(dir, "cfg", "Uploader", "photos.psi")));
+
+			// A missing settings file, a wrong option, or no SyncTool.exe beside the launcher: a message and 3.
+			string launcher = Path.Combine(Server.Root, "bin", "Debug", "SyncToolBackup.exe"), lone = Path.Combine(dir, "lone");
+			Assert.Equal(3, Run(launcher, "none.xml /B", true));
+			Assert.Equal(3, Run(launcher, "bk.xml /X", true));
+			Directory.CreateDirectory(lone);
+			File.Copy(launcher, Path.Combine(lone, "SyncToolBackup.exe"));
+			Assert.Equal(3, Run(Path.Combine(lone, "SyncToolBackup.exe"), "bk.xml /B", true));
 		}
 	}
 }
