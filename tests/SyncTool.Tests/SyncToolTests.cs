@@ -253,18 +253,22 @@ namespace SyncTool.Tests
 			Form1 form = new Form1();
 			try
 			{
-				// A record that cannot be deleted, or a sync still running, stops both before anything is removed.
+				// A record that cannot be deleted stops both before anything is removed.
 				Directory.CreateDirectory(record);
 				Assert.Equal(new[] { "Download all", "Error" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuDownloadAll_Click")));
+				Assert.True(File.Exists(Path.Combine(local, "l.txt")));
 				Assert.Equal(new[] { "Upload all", "Error" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuUploadAll_Click")));
+				Assert.True(conn.FileExsists(folder + "s.txt"));
 				Directory.Delete(record);
+
+				// So does a sync that is still running.
 				FieldInfo sync = typeof(Form1).GetField("sync", BindingFlags.NonPublic | BindingFlags.Instance);
 				sync.SetValue(form, new FileSyncManager(local + "\\", folder, Root, record, conn, true, false, false));
 				Assert.Equal(new[] { "Download all", "SyncTool" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuDownloadAll_Click")));
-				Assert.Equal(new[] { "Upload all", "SyncTool" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuUploadAll_Click")));
-				sync.SetValue(form, null);
 				Assert.True(File.Exists(Path.Combine(local, "l.txt")));
+				Assert.Equal(new[] { "Upload all", "SyncTool" }, Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuUploadAll_Click")));
 				Assert.True(conn.FileExsists(folder + "s.txt"));
+				sync.SetValue(form, null);
 
 				File.WriteAllText(record, "");
 				Dialogs.Answer(DialogResult.Yes, () => Call(form, "menuReset_Click"));
