@@ -184,6 +184,20 @@ namespace SyncTool.Tests
 				Assert.Equal(new[] { "Settings" }, Dialogs.Answer(DialogResult.OK, () => Assert.False(s.Save(path))));
 		}
 
+		/// <summary>
+		/// Settings for a local folder and a stand-in folder, signed in as the stand-in's user.
+		/// </summary>
+		private SettingFile Setting(string local, string folder)
+		{
+			SettingFile s = new SettingFile();
+			s.LocalPath = local;
+			s.ServerPath = folder;
+			s.ServerRoot = Root;
+			s.AuthInfo.UsrAcc = "user";
+			s.AuthInfo.Password = "pass";
+			return s;
+		}
+
 		[Fact]
 		public void ScheduleStartsASilentSyncAtItsMinute()
 		{
@@ -191,12 +205,7 @@ namespace SyncTool.Tests
 			WebDAVConnection conn = server.Connect(out folder);
 			string local = Temp.Make("local");
 			File.WriteAllText(Path.Combine(local, "s.txt"), "s");
-			SettingFile s = new SettingFile();
-			s.LocalPath = local;
-			s.ServerPath = folder;
-			s.ServerRoot = Root;
-			s.AuthInfo.UsrAcc = "user";
-			s.AuthInfo.Password = "pass";
+			SettingFile s = Setting(local, folder);
 			s.SilentMode = true;
 			s.ActionConfrict = FileOperate.Upload;
 			s.ActionServerDelete = FileOperate.Upload;
@@ -242,12 +251,7 @@ namespace SyncTool.Tests
 			string other = Path.Combine(Temp.Make("other"), "s.txt");
 			File.WriteAllText(other, "s");
 			conn.FileUpload(other, folder + "s.txt", 0, false).Thread.Join();
-			SettingFile s = new SettingFile();
-			s.LocalPath = local;
-			s.ServerPath = folder;
-			s.ServerRoot = Root;
-			s.AuthInfo.UsrAcc = "user";
-			s.AuthInfo.Password = "pass";
+			SettingFile s = Setting(local, folder);
 			s.Save(SettingFile.GetDefaultSettingFilePath());
 
 			Form1 form = new Form1();
