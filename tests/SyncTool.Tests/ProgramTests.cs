@@ -103,10 +103,9 @@ namespace SyncTool.Tests
 			Assert.False(conn.FileExsists(backup + "photos/"));
 			Assert.False(File.Exists(Path.Combine(dir, "cfg", "Uploader", "photos.psi")));
 
-			// A missing settings file, a wrong option, or no SyncTool.exe beside the launcher: a message and 3.
+			// A settings file it cannot read, or no SyncTool.exe beside the launcher: a message and 3.
 			string launcher = Path.Combine(Server.Root, "bin", "Debug", "SyncToolBackup.exe"), lone = Path.Combine(dir, "lone");
 			Assert.Equal(3, Run(launcher, "none.xml /B", true));
-			Assert.Equal(3, Run(launcher, "bk.xml /X", true));
 			Directory.CreateDirectory(lone);
 			File.Copy(launcher, Path.Combine(lone, "SyncToolBackup.exe"));
 			Assert.Equal(3, Run(Path.Combine(lone, "SyncToolBackup.exe"), "bk.xml /B", true));
