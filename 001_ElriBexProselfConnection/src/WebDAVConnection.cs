@@ -1900,7 +1900,6 @@ namespace ElriBex.Proself.Connection {
  			#region ローカル変数
  			HttpWebRequest request = null;
 			HttpWebResponse responce = null;
-			Stream response = null;
 			#endregion
 			#region 適切な変数かどうかチェック
 			try {
@@ -1934,7 +1933,7 @@ namespace ElriBex.Proself.Connection {
 				}
 
                 // ストリーム
-                return response = responce.GetResponseStream();
+                return responce.GetResponseStream();
 
 				#region エラー処理
 			//エラー処理、発行時例外
@@ -1977,7 +1976,7 @@ namespace ElriBex.Proself.Connection {
             headers.Add("X-NG-FILEEXPIRE","");
             // The time part is always the literal 00:00:00. The invariant culture keeps "/" and
             // ":" as they are, whatever the thread culture.
-            PutProperty(path, "expire", expire.ToString("yyyy/MM/dd 00:00:00", System.Globalization.CultureInfo.InvariantCulture),"http://www.vendor.example/proself/",headers);
+            PutProperty(path, "expire", expire.ToString("yyyy/MM/dd 00:00:00", System.Globalization.CultureInfo.InvariantCulture),Constants.NG_NAMESPACE,headers);
         }
  		#region プロパティの変更
  		/// <summary>
@@ -2217,7 +2216,7 @@ namespace ElriBex.Proself.Connection {
                     log.WriteLog(response);
                 }
                 // Both 206 and 200 are treated as carrying the digest header.
-                if ((int)response.StatusCode == 206 || (int)response.StatusCode == 200) {
+                if (response.StatusCode == HttpStatusCode.PartialContent || response.StatusCode == HttpStatusCode.OK) {
                     string digest = response.GetResponseHeader("X-NG-Partial-MD5");
                     response.Close();
                     byte[] md5 = HexStringtoByte(digest);

@@ -325,7 +325,7 @@ namespace ElriBex.Proself.Connection.Exceptions
         public bool ConformConnectOnSSLWithError(string requestUri, CustomCertificatePolicy Policy)
         {
             //ルート証明書
-            if (Policy.LastCertificateProblem == -2146762487)
+            if (Policy.LastCertificateProblem == (int)CertificateProblem.UNTRUSTEDROOT)
             {
                 //ユーザキャンセル
                 if (DialogResult.No ==
@@ -343,7 +343,7 @@ namespace ElriBex.Proself.Connection.Exceptions
                 Policy.UntrustRoot = true;
             }
             //期限切れ
-            else if (Policy.LastCertificateProblem == -2146762495)
+            else if (Policy.LastCertificateProblem == (int)CertificateProblem.EXPIRED)
             {
                 //ユーザキャンセル
                 if (DialogResult.No ==
@@ -362,7 +362,7 @@ namespace ElriBex.Proself.Connection.Exceptions
 
             }
             //不正証明書
-            else if (Policy.LastCertificateProblem == -2146762481)
+            else if (Policy.LastCertificateProblem == (int)CertificateProblem.WRONG_USAGE)
             {
                 //ユーザキャンセル
                 if (DialogResult.No ==

@@ -93,7 +93,7 @@ namespace ElriBex.Proself.Connection.Log
 		{
 			// A relative path like this resolves against the process working directory at write
 			// time.
-			LogPath = "log.txt";
+			LogPath = Constants.DEFAULT_LOGFILE;
 		}
 
 
