@@ -80,17 +80,17 @@ namespace ElriBex.Proself.SyncTool
 		{
 			// The language chosen from the menu is kept under this key. Without a stored value the
 			// UI starts in Japanese.
-			using (RegistryKey nkey = Registry.CurrentUser.OpenSubKey("Software\\ElriBex\\Proself SyncTool"))
+			using (RegistryKey nkey = Registry.CurrentUser.OpenSubKey(Constants.REG_PATH))
 			{
 				string language = null;
 				if(nkey != null)
 				{
-					language = (String)nkey.GetValue("Language");
+					language = (String)nkey.GetValue(Constants.LANG_REG_KEY);
 				}
 
 				// This must run before the resources are loaded below so that they come in the
 				// chosen language.
-				Thread.CurrentThread.CurrentUICulture = language != null? new CultureInfo(language): new CultureInfo("ja");
+				Thread.CurrentThread.CurrentUICulture = language != null? new CultureInfo(language): new CultureInfo(ResourceMessage.DEFAULT_LANGUAGE);
 			}
 
 			Constants.LoadResource();
@@ -137,7 +137,7 @@ namespace ElriBex.Proself.SyncTool
 				bool isNowStart = false;
 				// The mutex is kept in a static field so it stays held for the whole interactive
 				// session. A second copy exits at once.
-				mutex = new Mutex(true, "Proself SyncTool", out isNowStart);
+				mutex = new Mutex(true, Constants.MUTEX_NANE, out isNowStart);
 
 				if (isNowStart == false)
 				{
@@ -818,7 +818,7 @@ namespace ElriBex.Proself.SyncTool
 		{
 			try
 			{
-				Process.Start(Path.GetDirectoryName(Application.ExecutablePath) + "\\SyncTool.chm");
+				Process.Start(Path.GetDirectoryName(Application.ExecutablePath) + "\\" + Constants.HLEP_FILE);
 			}
 			catch(Exception)
 			{
@@ -918,7 +918,7 @@ namespace ElriBex.Proself.SyncTool
 			DateTime dt = DateTime.Now;
 			// Whole hours since DateTime.MinValue. When this index changes, e.g. at 11:00:00,
 			// every entry may run again, so each entry runs at most once per clock hour.
-			int hour = (int)(dt.Ticks / TimeSpan.TicksPerSecond / 3600L);
+			int hour = (int)(dt.Ticks / TimeSpan.TicksPerHour);
 
 			//Initialize schedule setting.
 			if(hourCount != hour)
@@ -1112,9 +1112,9 @@ namespace ElriBex.Proself.SyncTool
 
 			// Stored for the next start, where Main reads it. The change is applied to the running
 			// menu at once as well.
-			using (RegistryKey nkey = Registry.CurrentUser.CreateSubKey("Software\\ElriBex\\Proself SyncTool"))
+			using (RegistryKey nkey = Registry.CurrentUser.CreateSubKey(Constants.REG_PATH))
 			{
-				nkey.SetValue("Language", "ja");
+				nkey.SetValue(Constants.LANG_REG_KEY, "ja");
 			}
 
 			Thread.CurrentThread.CurrentUICulture = new CultureInfo("ja");
@@ -1126,9 +1126,9 @@ namespace ElriBex.Proself.SyncTool
 			mnuLangEn.Checked = true;
 			mnuLangJa.Checked = false;
 
-			using (RegistryKey nkey = Registry.CurrentUser.CreateSubKey("Software\\ElriBex\\Proself SyncTool"))
+			using (RegistryKey nkey = Registry.CurrentUser.CreateSubKey(Constants.REG_PATH))
 			{
-				nkey.SetValue("Language", "en");
+				nkey.SetValue(Constants.LANG_REG_KEY, "en");
 			}
 
 			Thread.CurrentThread.CurrentUICulture = new CultureInfo("en");

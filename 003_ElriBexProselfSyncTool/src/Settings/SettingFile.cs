@@ -836,7 +836,7 @@ namespace ElriBex.Proself.SyncTool.Settings
 		{
 			// Save and Load take a path argument; this is only the default location under the
 			// user's roaming AppData.
-			return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\ElriBex\Proself SyncTool\sync.ini";
+			return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + Constants.APPLICATION_PATH + "\\" + Constants.INI_FILE_NAME;
 		}
 		/// <summary>
 		/// デフォルトのsyncinfoファイルのパスを返す
@@ -844,7 +844,7 @@ namespace ElriBex.Proself.SyncTool.Settings
 		/// <returns></returns>
 		public static String GetDefaultSyncInfoFilePath()
 		{
-			return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\ElriBex\Proself SyncTool\sync.psi";
+			return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + Constants.APPLICATION_PATH + "\\" + Constants.SYNCINFO_FILE_NAME;
 		}
 		#endregion
 	}
