@@ -20,7 +20,7 @@ namespace ElriBex.Proself.SyncTool
 		/// File name of the binary record that ReadSyncInfo and WriteSyncInfo use.
 		/// </summary>
 		public const string SYNCINFO_FILE_NAME = "sync.psi";
-		public const string HLEP_FILE = "SyncTool.chm";
+		public const string HELP_FILE = "SyncTool.chm";
 		public const string RESOURCE_FILE = "SyncToolResource";
 		public const string DEFAULT_NAMESPACE = "ElriBex.Proself.SyncTool";
 		public const string COMMANDLINE_HELP_FILE = "ConsoleHelp.txt";
@@ -29,7 +29,7 @@ namespace ElriBex.Proself.SyncTool
 		/// Name shared by instances, which suggests a system mutex used to detect a second running
 		/// copy.
 		/// </summary>
-		public const string MUTEX_NANE = "Proself SyncTool";
+		public const string MUTEX_NAME = "Proself SyncTool";
 
 		private Constants()
 		{

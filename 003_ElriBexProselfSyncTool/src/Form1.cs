@@ -137,7 +137,7 @@ namespace ElriBex.Proself.SyncTool
 				bool isNowStart = false;
 				// The mutex is kept in a static field so it stays held for the whole interactive
 				// session. A second copy exits at once.
-				mutex = new Mutex(true, Constants.MUTEX_NANE, out isNowStart);
+				mutex = new Mutex(true, Constants.MUTEX_NAME, out isNowStart);
 
 				if (isNowStart == false)
 				{
@@ -818,7 +818,7 @@ namespace ElriBex.Proself.SyncTool
 		{
 			try
 			{
-				Process.Start(Path.GetDirectoryName(Application.ExecutablePath) + "\\" + Constants.HLEP_FILE);
+				Process.Start(Path.GetDirectoryName(Application.ExecutablePath) + "\\" + Constants.HELP_FILE);
 			}
 			catch(Exception)
 			{

@@ -23,9 +23,9 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 		private string localpath = null;
 		private string serverpath = null;
 		private string tempPath = null;
-		private string tempPathu = null;
+		private string tempRootPath = null;
 		private string trashPath = null;
-		private string trashPathu = null;
+		private string trashRootPath = null;
 		private const string BACKUP = "Backup";
 		private const string TEMP = "Temp";
 		private const string TRASH = "Trash";
@@ -53,7 +53,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 		private int totalFiles = 0;
 		private ArrayList modifiedItems = null;
 		private InspectFile localfile = null;
-		private WebDAVInspectFile severfile = null;
+		private WebDAVInspectFile serverfile = null;
 		private bool erroronlistup = false;
 		private bool isSilent = false;
 		private bool isBackUpMode = false;
@@ -119,8 +119,8 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				Application.DoEvents();
 				if (progress.DialogResult == DialogResult.Cancel)
 				{
-					if (severfile != null)
-						severfile.Cancel();
+					if (serverfile != null)
+						serverfile.Cancel();
 					listupThread.Join();
 					progress.Close();
 					if (this.syncFinished != null)
@@ -255,8 +255,8 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 			progress.Finish();
 			if (!connect.IsProself(dstpath))
 			{
-				FileInfo di = new FileInfo(srcpath);
-				DateTime dt = di.LastWriteTimeUtc;
+				FileInfo fi = new FileInfo(srcpath);
+				DateTime dt = fi.LastWriteTimeUtc;
 				try
 				{
 					connect.PutProperty(dstpath, SYNCDATE, dt.ToString("r"), PROPERTY_NAMESPACE);
@@ -283,25 +283,25 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 		private bool DownloadSub(string srcpath, string dstpath)
 		{
 			bool result = false;
-			DownloadThread upThread = connect.FileDownload(dstpath, srcpath);
-			progress.SetThread(upThread);
-			while (upThread.Thread.IsAlive)
+			DownloadThread downThread = connect.FileDownload(dstpath, srcpath);
+			progress.SetThread(downThread);
+			while (downThread.Thread.IsAlive)
 			{
 				Thread.Sleep(100);
 				Application.DoEvents();
 				if (progress.DialogResult == DialogResult.Cancel)
 				{
-					upThread.Cancel();
-					upThread.Thread.Join();
+					downThread.Cancel();
+					downThread.Thread.Join();
 					throw new FileOperateCanceledException();
 				}
 			}
 			progress.Finish();
 			if (progress.DialogResult == DialogResult.Cancel)
 				throw new FileOperateCanceledException();
-			if (upThread.Errors != null)
+			if (downThread.Errors != null)
 			{
-				FileTransferExceptionContainer container = (FileTransferExceptionContainer)upThread.Errors[0];
+				FileTransferExceptionContainer container = (FileTransferExceptionContainer)downThread.Errors[0];
 				if (MessageBox.Show(string.Format(ResourceMessage.GetMessage(typeof(FileSyncManager), 7),
 					container.SrcPath, container.Exception.Message), ResourceMessage.GetMessage(typeof(FileSyncManager),
 					8), MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.No)
@@ -316,9 +316,9 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 					string dt = connect.GetItemProperty(srcpath, SYNCDATE, PROPERTY_NAMESPACE);
 					if (dt != null && dt != "")
 					{
-						FileInfo di = new FileInfo(dstpath);
-						di.LastWriteTime = DateTime.Parse(dt);
-						di.Refresh();
+						FileInfo fi = new FileInfo(dstpath);
+						fi.LastWriteTime = DateTime.Parse(dt);
+						fi.Refresh();
 					}
 				}
 				catch (WebDAVException ex)
@@ -356,17 +356,17 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 					existFolderCache[collectionPath] = true;
 				}
 				progress.SetTotalFiles(0, 0);
-				severfile = new WebDAVInspectFile(connect, serverpath, serverroot, progress);
-				if (severfile.ServerRoot == null)
+				serverfile = new WebDAVInspectFile(connect, serverpath, serverroot, progress);
+				if (serverfile.ServerRoot == null)
 				{
 					erroronlistup = true;
 					return;
 				}
-				severfile.ReadSyncInfo(syncinfo);
-				severfile.CheckSyncInfo(serverpath, false);
+				serverfile.ReadSyncInfo(syncinfo);
+				serverfile.CheckSyncInfo(serverpath, false);
 
 				modifiedItems = new ArrayList();
-				localfile.CompareSyncInfo(severfile);
+				localfile.CompareSyncInfo(serverfile);
 				ArrayList aitems = localfile.ModifiedItems;
 				foreach (FileDataInfo fdi in aitems)
 				{
@@ -378,8 +378,8 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 						totalFiles++;
 					}
 				}
-				severfile.CompareSyncInfo(localfile);
-				aitems = severfile.ModifiedItems;
+				serverfile.CompareSyncInfo(localfile);
+				aitems = serverfile.ModifiedItems;
 				foreach (FileDataInfo fdi in aitems)
 				{
 					if ((fdi.State & BOTH_CHANGED) == 0)
@@ -488,17 +488,17 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 
 		private void CheckBackupCollections()
 		{
-			if (!this.connect.FileExsists(tempPathu))
+			if (!this.connect.FileExsists(tempRootPath))
 			{
-				this.connect.FileMakeDirectory(tempPathu);
+				this.connect.FileMakeDirectory(tempRootPath);
 			}
 			if (!this.connect.FileExsists(tempPath))
 			{
 				this.connect.FileMakeDirectory(tempPath);
 			}
-			if (!this.connect.FileExsists(trashPathu))
+			if (!this.connect.FileExsists(trashRootPath))
 			{
-				this.connect.FileMakeDirectory(trashPathu);
+				this.connect.FileMakeDirectory(trashRootPath);
 			}
 			if (!this.connect.FileExsists(trashPath))
 			{
@@ -609,8 +609,8 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				parent = parent.Substring(0, parent.LastIndexOf("/"));
 			tempPath = parent + string.Format("/{0}{1}/", TEMP, suffix);
 			trashPath = parent + string.Format("/{0}{1}/", TRASH, suffix);
-			tempPathu = parent + string.Format("/{0}/", TEMP);
-			trashPathu = parent + string.Format("/{0}/", TRASH);
+			tempRootPath = parent + string.Format("/{0}/", TEMP);
+			trashRootPath = parent + string.Format("/{0}/", TRASH);
 		}
 
 		private bool FileOperateBackup(FileDataInfo fdi, string localFilePath, string serverFilePath, string filename)
@@ -699,7 +699,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 				{
 					progress.SetFileName(serverpath, localpath, fdi.Size);
 					result = DownloadSub(serverpath, localpath);
-					FileDataInfo fd = severfile.GetFileUpDate(fdi.FileData.FileName);
+					FileDataInfo fd = serverfile.GetFileUpDate(fdi.FileData.FileName);
 					if (!localfile.UpdateSyncInfo(fd))
 						localfile.AppendFileUpDate(fd);
 				}
@@ -708,7 +708,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 			{
 				progress.SetFileName(serverpath, localpath, fdi.Size);
 				result = DownloadSub(serverpath, localpath);
-				FileDataInfo fd = severfile.GetFileUpDate(fdi.FileData.FileName);
+				FileDataInfo fd = serverfile.GetFileUpDate(fdi.FileData.FileName);
 				if (!localfile.UpdateSyncInfo(fd))
 					localfile.AppendFileUpDate(fd);
 			}
@@ -757,7 +757,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 			}
 			else if (ServerDelete == FileOperate.Download)
 			{
-				FileDataInfo fd = severfile.GetFileUpDate(fdi.FileData.FileName);
+				FileDataInfo fd = serverfile.GetFileUpDate(fdi.FileData.FileName);
 				if (connect.IsCollection(dstpath))
 				{
 					Directory.CreateDirectory(srcpath);
@@ -812,7 +812,7 @@ namespace ElriBex.Proself.SyncTool.OperateManager
 						16), MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.No)
 						throw new FileOperateCanceledException();
 				}
-				FileDataInfo fd = severfile.GetFileUpDate(fdi.FileData.FileName);
+				FileDataInfo fd = serverfile.GetFileUpDate(fdi.FileData.FileName);
 				if (!localfile.UpdateSyncInfo(fd))
 					localfile.AppendFileUpDate(fd);
 			}
