@@ -750,7 +750,6 @@ namespace ElriBex.Proself.SyncTool
 		private void ListUp(FileSyncManager sync, bool isSilent)
 		{
 			//Synchronize
-			FileSyncManager s = sync;
 			Thread sync_thread = sync.Sync(true);
 			
 			while(sync_thread.IsAlive)
@@ -760,12 +759,12 @@ namespace ElriBex.Proself.SyncTool
 			}
 			
 			//Stop if no result.
-			if(s.ModifiedItems == null)
+			if(sync.ModifiedItems == null)
 			{
 				return;
 			}
 
-			if(s.ModifiedItems.Count == 0)
+			if(sync.ModifiedItems.Count == 0)
 			{
 				if(!showErrorMsg && !isSilent)
 				{
@@ -777,7 +776,7 @@ namespace ElriBex.Proself.SyncTool
 				return;
 			}
 
-			SyncList lst = new SyncList(s);
+			SyncList lst = new SyncList(sync);
 			lst.Show();
 		}
 

@@ -176,8 +176,7 @@ namespace ElriBex.Proself.SyncTool.Forms
 			checkBox8_CheckedChanged(this,new System.EventArgs());
 				
 			string surl = this.setting.ProxyAddress.Replace("/","");
-			string[] sparams;
-			sparams = surl.Split(':');
+			string[] sparams = surl.Split(':');
 			if(sparams.Length == 3)
 			{
 				textBox6.Text = sparams[1];

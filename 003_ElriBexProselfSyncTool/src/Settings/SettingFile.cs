@@ -639,11 +639,9 @@ namespace ElriBex.Proself.SyncTool.Settings
 		{
 			// auth and ProAuth refer to the same objects as AuthInfo and ProxyAuth, so what the
 			// user enters in the login dialog is kept in the settings.
-			AuthInfomation auth = new AuthInfomation();
-			auth = AuthInfo;
+			AuthInfomation auth = AuthInfo;
 
-			AuthInfomation ProAuth = new AuthInfomation();
-			ProAuth = ProxyAuth;
+			AuthInfomation ProAuth = ProxyAuth;
 
 			bool authflag = false; //認証が念のため負だった場合の処理のためのフラグ
 			bool proflag = false;

@@ -135,8 +135,7 @@ namespace ElriBex.Proself.SyncTool.WebDAV
 			}
 
 			// まずサーバから一覧を受け取る
-			Hashtable files = null;
-			files = connect.GetFileList(WebDAVConnection.RemoveLastSlash(path), serverroot);
+			Hashtable files = connect.GetFileList(WebDAVConnection.RemoveLastSlash(path), serverroot);
 
 			// 受け取ったハッシュテーブルのFileDataInfoのArrayListに変換する
 			ArrayList fileList = CreateWebDAVFileItemFromHash(files, WebDAVConnection.RemoveLastSlash(path));

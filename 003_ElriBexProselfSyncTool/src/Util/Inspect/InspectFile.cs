@@ -17,7 +17,7 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 				ArrayList arrayList = new ArrayList();
 				for(int i=0;i<FileUpDate.Count;i++){
 					if(((FileDataInfo)FileUpDate[i]).Update){
-						arrayList.Add(((FileDataInfo)FileUpDate[i]));
+						arrayList.Add(FileUpDate[i]);
 					}
 				}
 				return arrayList;
