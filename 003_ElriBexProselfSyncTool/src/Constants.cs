@@ -26,8 +26,7 @@ namespace ElriBex.Proself.SyncTool
 		public const string COMMANDLINE_HELP_FILE = "ConsoleHelp.txt";
 
 		/// <summary>
-		/// Name shared by instances, which suggests a system mutex used to detect a second running
-		/// copy.
+		/// Name of the system mutex that Main holds to detect a second running copy.
 		/// </summary>
 		public const string MUTEX_NAME = "Proself SyncTool";
 

@@ -7,10 +7,10 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 	/// </summary>
 	public class FileData : ICloneable
 	{
+		private String fileName;
 		/// <summary>
 		/// The modification time is a raw long whose unit is defined by the code that sets it.
 		/// </summary>
-		private String fileName;
 		private long dateLastModified;
 		/// <summary>
 		/// FileName

@@ -10,11 +10,11 @@ namespace ElriBex.Proself.SyncTool.Util.Inspect
 		// 外部公開用定数
 		// 基本的なステータス定義（下位2バイト）
 		public static readonly int FILE_UNKNOWN = 0;
+		public static readonly int FILE_HEADER = 1;
 		/// <summary>
 		/// The low 16 bits hold one of the STATE_NORMAL..STATE_DELETE values and the high bits hold
 		/// flags, so callers mask with 0xffff before comparing the base state.
 		/// </summary>
-		public static readonly int FILE_HEADER = 1;
 		public const int STATE_NORMAL = 0;
 		public const int STATE_UPDATE = 1;
 		public const int STATE_DOWNDATE = 2;
