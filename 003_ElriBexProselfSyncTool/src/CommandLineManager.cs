@@ -39,7 +39,7 @@ namespace ElriBex.Proself.SyncTool
 		public void ShowHelp()
 		{
 			string path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), Constants.COMMANDLINE_HELP_FILE);
-			MessageBox.Show(File.ReadAllText(path), Constants.MUTEX_NAME);
+			MessageBox.Show(File.ReadAllText(path), Application.ProductName);
 		}
 
 		/// <summary>
