@@ -352,7 +352,7 @@ namespace ElriBex.Proself.Connection {
 		private HttpWebRequest MakeRequest(string requestUri, string method) {
 			#region リクエストの前にリクエスト先と認証情報をチェック
 			if(!CheckRequest()) {
-				throw new Exceptions.CreateConnectionFailException(requestUri, method, (string)null , null);
+				throw new Exceptions.CreateConnectionFailException(requestUri, method, null , null);
 			}
 			#endregion 
 
@@ -2219,8 +2219,7 @@ namespace ElriBex.Proself.Connection {
                 if (response.StatusCode == HttpStatusCode.PartialContent || response.StatusCode == HttpStatusCode.OK) {
                     string digest = response.GetResponseHeader("X-NG-Partial-MD5");
                     response.Close();
-                    byte[] md5 = HexStringtoByte(digest);
-                    return md5;
+                    return HexStringtoByte(digest);
                 } else {
                     response.Close();
                     return null;

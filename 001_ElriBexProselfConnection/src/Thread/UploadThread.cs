@@ -133,7 +133,7 @@ namespace ElriBex.Proself.Connection.Thread
 					if (this.cancel) return;
 					if (errors == null) errors = new ArrayList();
 					// 容量不足は専用の例外で通知する
-					if (e.Response != null && (int)((HttpWebResponse)e.Response).StatusCode == (int)WebDAVConnection.WebDAVStatusCode.InsufficientStorage)
+					if (e.Response != null && ((HttpWebResponse)e.Response).StatusCode == (HttpStatusCode)WebDAVConnection.WebDAVStatusCode.InsufficientStorage)
 						errors.Add(new UploadExceptionContainer(srcFile, DAVFilePath, new InsufficientStorageException()));
 					else
 						errors.Add(new UploadExceptionContainer(srcFile, DAVFilePath, e));
