@@ -661,13 +661,13 @@ namespace ElriBex.Proself.SyncTool.Settings
 					WebDAVConnection con = null;
 					if(UseProxy)
 					{
-						WebProxy PROXY = new WebProxy(ProxyAddress);
+						WebProxy webProxy = new WebProxy(ProxyAddress);
 						// Tests ProxyAuth's account but passes ProAuth; both refer to the same
 						// object.
 						if(ProxyAuth.UsrAcc.Length > 0)
-							PROXY.Credentials = new NetworkCredential(ProAuth.UsrAcc,ProAuth.Password);
+							webProxy.Credentials = new NetworkCredential(ProAuth.UsrAcc,ProAuth.Password);
 						
-						con = new WebDAVConnection(Policy,log,PROXY);
+						con = new WebDAVConnection(Policy,log,webProxy);
 					}
 					else
 					{
